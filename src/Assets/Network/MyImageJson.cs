@@ -1,0 +1,6 @@
+public class MyImageJson
+{
+    public string name;
+    public string[] imageurl;
+
+}

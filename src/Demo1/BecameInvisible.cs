@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class BecameInvisible : MonoBehaviour {
+    void OnBecameInvisible()
+    {
+        Destroy(gameObject);
+    }
+}
