@@ -16,6 +16,7 @@ public class BlueToothManager:Singleton<BlueToothManager> {
 
     //当前蓝牙连接状态  0未初始化 1:扫描中 2:连接中 3:连接成功 4:尚未配对
     public int curBlueToothState;
+    public enum BlueToothState { NotInit, Scanning, Connecting, ConnectSuccess, NotPaired }
 
     //连接状态文字
     public Text blueToothStateText;

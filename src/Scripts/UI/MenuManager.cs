@@ -82,7 +82,7 @@ public class MenuManager : Singleton<MenuManager>
               BlueToothManager.Instance.curBlueToothState + "   ////WIFIStateManage.Instance.curWIFIState: " +
               WIFIStateManage.Instance.curWIFIState);
 
-        if (BlueToothManager.Instance.curBlueToothState == BlueToothManager.BlueToothState.ConnectSuccess &&
+        if (BlueToothManager.Instance.curBlueToothState == (int)BlueToothManager.BlueToothState.ConnectSuccess &&
             WIFIStateManage.Instance.curWIFIState == WIFIStateManage.WIFIState.ConnectSuccess)
         {
             overAndEnterMainPanelButton.interactable = true;

@@ -9,6 +9,7 @@ public class UDPNetManager : Singleton<UDPNetManager>
 {
     UdpClient client = null;
     IPEndPoint endpoint = null;
+    public string broadcastIP = "255.255.255.255";
 
     public void Start()
     {
@@ -19,7 +20,7 @@ public class UDPNetManager : Singleton<UDPNetManager>
         if (client == null)
         {
             client = new UdpClient(new IPEndPoint(GetIPV4(), 10100));
-            endpoint = new IPEndPoint(IPAddress.Broadcast, 10101);
+            endpoint = new IPEndPoint(IPAddress.Parse(broadcastIP), 10101);
         }
         while (true)
         {

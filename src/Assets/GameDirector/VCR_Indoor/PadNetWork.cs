@@ -1,5 +1,6 @@
 using System.Collections;
 using UnityEngine;
+using org.ace;
 
 public class PadNetWork : Singleton<PadNetWork>
 {

@@ -35,7 +35,7 @@ public class FileManager : MonoBehaviour
     /// 初始化本地文件存放目录
     /// </summary>
     /// <param name="action">初始化完成后的回调</param>
-    public void ClearTemp(Action action)
+    public void ClearTemp(Action action = null)
     {
         tempPath = VCR_AVP.Instance.GetAndroidContextInternalFilesDir() + "Temp/";
         dataPath = VCR_AVP.Instance.GetAndroidContextInternalFilesDir() + "UnityData/";

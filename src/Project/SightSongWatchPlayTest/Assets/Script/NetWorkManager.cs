@@ -14,6 +14,7 @@ public class NetWorkManager : Singleton<NetWorkManager>
     }
     public int connectedPlayerMaxNum = 1;
     public NetType curNetType = NetType.SERVER;
+    public string serverIP = "10.10.21.164";
 
     public Dictionary<UserToken, int> tokenToId = new Dictionary<UserToken, int>();//只有服务器有
     public Dictionary<UserToken, int> offlinePlayerUserToken = new Dictionary<UserToken, int>();

@@ -14,7 +14,7 @@ public class TCPClientLogic : MonoBehaviour {
 	Thread connectServerThread;
 
 	void Awake () {
-        ConnectServerIP = "10.10.21.164";
+        ConnectServerIP = NetWorkManager.Instance.serverIP;
         Debug.Log("准备连接至：" + ConnectServerIP);
         StartCoroutine(CreateNetClientAndConnectServer());
 	}
