@@ -97,7 +97,8 @@ public class CatalogServer
         try { c.Response.StatusCode = status; c.Response.Close(body, false); } catch (Exception) { }
     }
 
-    object Error(string msg) => format == "page" ? new { code = 1, message = msg, data = (object)null } : new { errCode = 1, errMsg = msg, data = (object)null };
+    // One error shape for every format: the app reads "code" or "errCode" depending on the list's shape.
+    object Error(string msg) => new { code = 1, message = msg, errCode = 1, errMsg = msg, data = (object)null };
 
     object Page(int type, int? cid, System.Collections.Specialized.NameValueCollection q)
     {

@@ -44,7 +44,9 @@ namespace UnityStandIn
                 presses.Clear();
             }
             while (posted.TryDequeue(out var action)) Try(action);
-            foreach (var b in Behaviours()) if (!b.started && b.isActiveAndEnabled && !b.destroyed) { b.started = true; Call(b, "Start"); }
+            // As Unity does when a GameObject starts: OnApplicationPause(false) after Awake, then Start before the first Update.
+            foreach (var b in Behaviours())
+                if (!b.started && b.isActiveAndEnabled && !b.destroyed) { b.started = true; Call(b, "OnApplicationPause", new object[] { false }); Call(b, "Start"); }
             foreach (var b in Behaviours()) if (b.started && b.isActiveAndEnabled && !b.destroyed) Call(b, "Update");
             StepCoroutines(false);
             foreach (var t in tickers.ToArray()) { bool more = false; Try(() => more = t()); if (!more) tickers.Remove(t); }
@@ -167,7 +169,7 @@ namespace UnityStandIn
         internal static void Awaken(Behaviour b)
         {
             if (b.destroyed || !b.gameObject.activeInHierarchy) return;
-            if (!b.awoken) { b.awoken = true; Call(b, "Awake"); Call(b, "OnApplicationPause", new object[] { false }); }
+            if (!b.awoken) { b.awoken = true; Call(b, "Awake"); }
             if (b.enabledFlag && !b.destroyed && b.gameObject.activeInHierarchy) Call(b, "OnEnable");
         }
 
