@@ -602,7 +602,7 @@ public class Function : MonoBehaviour
             {
                 int VideoIndex = i + dataIndex;
                 print("视频预览图VideoIndex : " + VideoIndex);
-                if (VideoIndex < 0 || VideoIndex > API.allVideoData.data.Count)
+                if (VideoIndex < 0 || VideoIndex >= API.allVideoData.data.Count)
                 { continue; }
                 dIndex++;
                 thisPreviews[dIndex].SetData(VideoIndex, API.allVideoData.data[VideoIndex]);
