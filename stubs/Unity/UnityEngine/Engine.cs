@@ -11,7 +11,6 @@ namespace UnityEngine
         static readonly object gate = new object();
         static void Write(string text) { lock (gate) Console.WriteLine(text); }
         public static void Log(object message) => Write(message?.ToString() ?? "Null");
-        public static void LogWarning(object message) => Write("Warning: " + message);
         public static void LogError(object message) => Write("Error: " + message);
         public static void LogException(Exception e) => Write(e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace);
     }
