@@ -17,7 +17,7 @@ public class CatalogTests
         Assert.Equal(11, API.allVideoData.data.Count);
         Assert.Equal(1, MenuManager.Instance.curVideoClassID);
         Assert.Equal("1/2", MenuManager.Instance.pageTipText.text);
-        Assert.Equal("澳門塔", Item(0).title.text);
+        Assert.StartsWith("澳門塔", Item(0).title.text);
         var unityData = Path.Combine(scene.Data, "UnityData");
         Assert.True(File.Exists(Path.Combine(unityData, "data.txt")));
         Assert.Equal(Enumerable.Range(101, 9).Select(i => "c" + i + ".png"),

@@ -63,7 +63,7 @@ public class DynamicBase : MonoBehaviour
     public virtual void clientRequestDestroySelf()
     {
         if (Singleton<NetWorkManager>.Instance.curNetType == NetType.CLIENT)
-            TCPClientNetManager.self.Brocast(3, 10,netId);
+            TCPClientNetManager.self.Write(3, 10,netId);
     }
     public virtual void destroySelf()
     {
