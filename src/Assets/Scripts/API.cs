@@ -162,6 +162,7 @@ public class API : Singleton<API>
         {
 
             if (result == null) ReadFromLocal = true;
+            API.result = result;
             ServerDataDeserializeAndReadyToDown();
             endCall.Invoke();
         });
