@@ -109,9 +109,8 @@ public static class Commands
     static bool Masked(Component c)
     {
         var mask = GameObject.Find("MainCanvas/InputMask");
-        return mask != null && c.transform.root() == mask.transform.root();
+        return mask != null && c.transform.root == mask.transform.root;
     }
-    static Transform root(this Transform t) => t.parent == null ? t : t.parent.root();
 
     /// <summary>Finds an active object by path; "Name[i]" picks the i-th active child of that name.</summary>
     public static GameObject Find(string path)

@@ -145,10 +145,8 @@ public static class Scene
             hvrInput, skyInput, inputManager, netWorkManager, padNetWork, dataManager, webRequest, fileManager, uiManager, audioManager,
             wifi, openFunctionButton.transform, menu, blueTooth, mainCanvas.transform, vcr, api, tcp, udp, register, cameraController,
             controller, unity2Android, effect })
-            c.transform.root().SetActive(true);
+            c.transform.root.gameObject.SetActive(true);
     }
-
-    static GameObject root(this Transform t) => t.parent == null ? t.gameObject : t.parent.root();
 
     static void BuildMenu(MenuManager menu, BlueToothManager blueTooth, GameObject mainCanvas, bool bluetooth)
     {

@@ -15,6 +15,7 @@ namespace UnityEngine
         public Vector3 localScale = Vector3.one;
 
         public Transform parent { get => parentTransform; set => SetParent(value); }
+        public Transform root => parent == null ? this : parent.root;
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
 
