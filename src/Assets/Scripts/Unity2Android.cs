@@ -5,12 +5,12 @@ public class Unity2Android : MonoBehaviour {
 
 
     private void CallAndroid(string packageName, string activityhName, string method, params object[] args) {
-        AndroidJavaClass jc = new AndroidJavaClass(packageName);
+        using AndroidJavaClass jc = new AndroidJavaClass(packageName);
 
         if (jc!=null) {
 
 
-            AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>(activityhName);
+            using AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>(activityhName);
             if (jo != null) {
 
                 jo.Call(method, args);

@@ -44,7 +44,7 @@ public class TCPServerNetLogic : ITcpServerLogic
         model.data = data;
         model.userToken = token;
 
-        if (model == null)
+        if (data == null)
             Debug.Log("底层网络接收到的是空的！");
         Debug.Log("OnData");
         messageList.Push(model);

@@ -15,6 +15,11 @@ public class UDPNetManager : Singleton<UDPNetManager>
     {
         StartCoroutine(Open());
     }
+    private void OnDestroy()
+    {
+        if (client != null) client.Close();
+    }
+
     public IEnumerator Open()
     {
         if (client == null)
@@ -68,7 +73,7 @@ public class UDPNetManager : Singleton<UDPNetManager>
                 return AddrList[i];
             }
         }
-        return AddrList[3];
+        return IPAddress.Any;
 
     }
 }
