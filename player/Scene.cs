@@ -120,6 +120,8 @@ public static class Scene
         vcr.sphereBlack = sphereBlack.transform;
         vcr.avp = avp;
         vcr.avpAudio = avpAudio;
+        // a [Serializable] field: Unity loads it as an instance with empty strings
+        vcr.screenProtetionConfig = new ScreenProtetionConfig { currentTime = "", totalTime = "", videoId = "", channelId = "", videoRatio = "", lang = "" };
         var api = Manager<API>("API");
         api.OpenFunctionButton = openFunctionButton;
         api.resDoMainPath = o.res;

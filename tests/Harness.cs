@@ -58,6 +58,15 @@ public sealed class PlayerScene : IDisposable
     /// <summary>A typed player command, as a user gives it.</summary>
     public static void Do(string command) => Commands.Run(command);
     public static T Get<T>(string path) => Find(path).GetComponent<T>();
+    /// <summary>What the action writes to standard output (Debug.Log and logged exceptions).</summary>
+    public static string Log(Action action)
+    {
+        var log = new StringWriter();
+        var stdout = Console.Out;
+        Console.SetOut(log);
+        try { action(); } finally { Console.SetOut(stdout); }
+        return log.ToString();
+    }
     /// <summary>The visible menu page's item i (0-based).</summary>
     public static VideoItem Item(int i) => MenuManager.Instance.curVideoItemsGroups[1].videoItems[i];
 

@@ -181,8 +181,8 @@ public class MenuAndPlaybackTests
         Do("click " + B + "Replay");
         Wait(() => !Function.Instance && Avp.Control.IsPlaying() && Ms < 1000);
         Panel();
-        Do("click " + B + "Next");
-        Wait(() => Plays(1, "v6.mp4"));
+        string log = Log(() => { Do("click " + B + "Next"); Wait(() => Plays(1, "v6.mp4")); Run(0.1f); });
+        Assert.DoesNotContain("Exception", log); // the closed panel no longer hears the media player
         Panel("click OpenFunctionButton");
         Do("click " + B + "Previous");
         Wait(() => Plays(0, "v4.mp4"));

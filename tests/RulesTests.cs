@@ -10,14 +10,6 @@ using static PlayerScene;
 
 public class RulesTests
 {
-    static string Log(Action action)
-    {
-        var log = new StringWriter();
-        var stdout = Console.Out;
-        Console.SetOut(log);
-        try { action(); } finally { Console.SetOut(stdout); }
-        return log.ToString();
-    }
     static string UnityData(PlayerScene s, string file) => Path.Combine(s.Data, "UnityData", file);
     static string[] Covers(PlayerScene s) => Directory.GetFiles(UnityData(s, ""), "c*.png").Select(Path.GetFileName).OrderBy(n => n).ToArray();
     static string[] Covers(int from, int to) => Enumerable.Range(from, to - from + 1).Select(i => "c" + i + ".png").ToArray();
@@ -181,6 +173,11 @@ public class RulesTests
         runner.StartCoroutine(new RequestApi().GetRequest(url + "/none", null, null, (e, b) => got = (e, b)));
         Assert.True(Until(() => got != null));
         Assert.True(got.Value.error);
+
+        got = null; // no connection
+        runner.StartCoroutine(new RequestApi().GetRequest("http://127.0.0.1:1/", null, null, (e, b) => got = (e, b)));
+        Assert.True(Until(() => got != null));
+        Assert.True(got.Value.error);
     }
 
     [Fact]
@@ -235,6 +232,12 @@ public class RulesTests
         API.Instance.GetServerVideoData(() => called = true);
         Assert.True(Until(() => called));
         Assert.Equal(19, API.allVideoData.data.Count);
+        // its ClearTemp lists the cache afresh: the files the answer's videos use stay
+        bool done = false;
+        FileManager.Instance.DoDownLoadFile(() => done = true);
+        Assert.True(Until(() => done));
+        Assert.Equal(Covers(101, 109), Covers(scene));
+        Assert.True(File.Exists(UnityData(scene, "data.txt")));
     }
 
     [Fact]

@@ -46,7 +46,7 @@ public class RequestApi
         }
         if (actionResult != null)
         {
-            actionResult(www.isHttpError, req);
+            actionResult(www.isNetworkError || www.isHttpError, req);
         }
         www.Dispose();
     }

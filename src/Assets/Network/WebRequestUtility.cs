@@ -11,10 +11,9 @@ public class WebRequestUtility : Singleton<WebRequestUtility>
     public void Get(string url, Dictionary<string, string> param, Action<string> callback)
     {
         RequestApi requestApi = new RequestApi();
-        StartCoroutine(requestApi.GetResult(requestApi.GetRequest(url, param, null, (bool isHttpError, string result) =>
+        StartCoroutine(requestApi.GetResult(requestApi.GetRequest(url, param, null, (bool isError, string result) =>
         {
-            bool isNetworkError = ((UnityWebRequestAsyncOperation)requestApi.result).webRequest.isNetworkError;
-            callback(isHttpError || isNetworkError ? null : result);
+            callback(isError ? null : result);
         })));
     }
 

@@ -45,18 +45,16 @@ public class API : Singleton<API>
     {
         if (OpenFunctionButton) OpenFunctionButton.gameObject.SetActive(false);
 
-        GetResDomain();
-
         FileManager.Instance.ClearTemp();
-        GetServerMultipleTypeVideoData(() => {
+        GetResDomain(() => GetServerMultipleTypeVideoData(() => {
             FileManager.Instance.DoDownLoadFile(() => {
                 print("初始资源下载完毕 开始播放。后续资源在切换视频时预加载");
                 firstDownOver();
             });
-        });
+        }));
         GetServerVideoClassificationData(() =>
         {
-            Singleton<MenuManager>.Instance.curVideoClassID = allViewVideoClassificationDataMessage.data[0].cid;//设置第一个分类为当前分类
+            Singleton<MenuManager>.Instance.curVideoClassID = Array.Find(allViewVideoClassificationDataMessage.data, d => d.cid != 11).cid;//设置第一个有按钮的分类为当前分类
         });
 
     }
@@ -161,7 +159,7 @@ public class API : Singleton<API>
         PostToGetServerDataResult(domainFileName, (string result) =>
         {
 
-            if (result == null) ReadFromLocal = true;
+            ReadFromLocal = result == null;
             API.result = result;
             ServerDataDeserializeAndReadyToDown();
             endCall.Invoke();
@@ -170,16 +168,19 @@ public class API : Singleton<API>
     }
 
     //获取视频的域名
-    public void GetResDomain()
+    public void GetResDomain(EndCall endCall)
     {
         string[] tt = GetLocalToServerALLLineData(resDomainFileName);
         Dictionary<string, string> curParams = GetLocalToServerDictionaryData(tt);
         WebRequestUtility.Instance.Post(tt[0], curParams, (string result) =>
         {
-            if (result == null) return;
-            ResDoMainDataMessage resMsg = JsonConvert.DeserializeObject<ResDoMainDataMessage>(result);
-            resDoMainPath = resMsg.data.cloudUrl;
-            print("ResDoMain: " + resDoMainPath);
+            if (result != null)
+            {
+                ResDoMainDataMessage resMsg = JsonConvert.DeserializeObject<ResDoMainDataMessage>(result);
+                resDoMainPath = resMsg.data.cloudUrl;
+                print("ResDoMain: " + resDoMainPath);
+            }
+            endCall.Invoke();
         });
     }
 
@@ -196,7 +197,7 @@ public class API : Singleton<API>
         if(Singleton<MenuManager>.Instance.curVideoTypeID == 2)  curParams.Add("category", Singleton<MenuManager>.Instance.curVideoClassID.ToString());
         WebRequestUtility.Instance.Get(domainData[0], curParams, (string result) =>
         {
-            if (result == null) ReadFromLocal = true;
+            ReadFromLocal = result == null;
             API.result = result;
             ServerDataDeserializeAndReadyToDown();
             endCall.Invoke();
@@ -263,6 +264,7 @@ public class API : Singleton<API>
         VideoListZ _webData = null;
         AllViewDataMessage tt4 = null;//格式2
         dataType = 0;
+        if (result == null) result = VCR_AVP.Instance.FileRead(VCR_AVP.Instance.GetAndroidContextInternalFilesDir() + "UnityData/data.txt");
         try
         {
             vt3 = JsonConvert.DeserializeObject<VideoList3>(result);
@@ -303,6 +305,7 @@ public class API : Singleton<API>
                         dataType = 2;
                     }
                 }
+                if (tt4.data.list.Count == 0) dataType = 2;
             }
         }
 
@@ -311,7 +314,7 @@ public class API : Singleton<API>
         {
             case 0:
                 vt3 = null;
-                _webData = JsonConvert.DeserializeObject<VideoListZ>(result);
+                _webData = JsonConvert.DeserializeObject<VideoListZ>(result) ?? new VideoListZ { data = new List<VideoDataZ>() };
                 break;
             case 1:
                 localVideoName = new Dictionary<string, string>();
@@ -404,6 +407,7 @@ public class API : Singleton<API>
                 if (!ReadFromLocal)
                 {
                     result = VCR_AVP.Instance.FileRead(filePath + "/data.txt");
+                    ReadFromLocal = true;
                     FileManager.Instance.ClearTemp(ServerDataDeserializeAndReadyToDown);
                 }
                 else
@@ -413,7 +417,7 @@ public class API : Singleton<API>
                 }
             }
 
-            if (VCR_AVP.Instance.screenProtetionConfig != null)
+            if (VCR_AVP.Instance.screenProtetionConfig != null && !string.IsNullOrEmpty(VCR_AVP.Instance.screenProtetionConfig.videoId))
             {
                 for (int i = 0; i < allVideoData.data.Count; i++)
                 {
@@ -666,9 +670,9 @@ public class API : Singleton<API>
         List<string> subtitles = new List<string>();
         List<string> strList = new List<string>();
 
-        WebClient MyWebClient = new WebClient();
-        Stream objstream = MyWebClient.OpenRead(path);
-        StreamReader objsr = new StreamReader(objstream);
+        using WebClient MyWebClient = new WebClient();
+        using Stream objstream = MyWebClient.OpenRead(path);
+        using StreamReader objsr = new StreamReader(objstream);
 
         subtitles.Clear();
         while (!objsr.EndOfStream)

@@ -12,6 +12,7 @@ public class UIManager : Singleton<UIManager>
 
     public static GameObject OpenPanel(string name, Vector3 position, Vector3 eulerAngles, bool active)
     {
+        ClosePanel(name, true);
         GameObject panel = Instantiate(Resources.Load<GameObject>(name), position, Quaternion.Euler(eulerAngles));
         panel.SetActive(active);
         openPanels[name] = panel;

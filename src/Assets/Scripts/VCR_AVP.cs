@@ -397,7 +397,7 @@ public class VCR_AVP : MonoBehaviour
                 {
                     var index = i;
                     StartCoroutine(
-                        (index * 0.33f).DelayInvoke(() =>
+                        (Mathf.Abs(index - Function.selectedid) * 0.33f).DelayInvoke(() =>
                         {
                             StartCoroutine(Singleton<API>.Instance.GetImage(API.allVideoData.data[index].image,
                                 index, () =>
@@ -429,7 +429,7 @@ public class VCR_AVP : MonoBehaviour
                 {
                     var index = i;
                     StartCoroutine(
-                        (index * 0.33f).DelayInvoke(() =>
+                        (Mathf.Abs(index - Function.selectedid) * 0.33f).DelayInvoke(() =>
                         {
                             StartCoroutine(Singleton<API>.Instance.GetImage(API.allVideoData.data[index].image,
                                 index, () =>

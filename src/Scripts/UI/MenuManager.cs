@@ -165,7 +165,7 @@ public class MenuManager : Singleton<MenuManager>
                     int index = i;
 
 
-                    API.Instance.StartCoroutine(Extensions.DelayInvoke(index * 0.33f, () =>
+                    API.Instance.StartCoroutine(Extensions.DelayInvoke(Mathf.Abs(index - curVideoItemsCenterIndex) * 0.33f, () =>
                     {
                         if (index < API.allVideoData.data.Count)
                         {
@@ -406,7 +406,7 @@ public class MenuManager : Singleton<MenuManager>
 
     public void CreateInitVideoItemsGroups(int dataIndex)
     {
-        if (dataIndex < 0 || dataIndex > API.Instance.videoTextures.Length - 1)
+        if (dataIndex < 0 || dataIndex > Math.Max(0, API.Instance.videoTextures.Length - 1))
             return;
 
 
@@ -651,22 +651,24 @@ public class MenuManager : Singleton<MenuManager>
                 print("------新建子分类按钮完成");
 
                 if (curVideoClassID == -1)
-                    curVideoClassID = API.Instance.allViewVideoClassificationDataMessage.data[0].cid;
+                    curVideoClassID = Array.Find(API.Instance.allViewVideoClassificationDataMessage.data, d => d.cid != 11).cid;
 
                 print("------ChangeToOtherType");
 
-                for (int i = 0; i < API.Instance.allViewVideoClassificationDataMessage.data.Length; i++)
+                for (int i = 0, toggleIndex = 0; i < API.Instance.allViewVideoClassificationDataMessage.data.Length; i++)
                 {
+                    if (API.Instance.allViewVideoClassificationDataMessage.data[i].cid == 11) continue;
                     if (curVideoClassID == API.Instance.allViewVideoClassificationDataMessage.data[i].cid)
                     {
                         print("----------有对应的小分类ID");
-                        if (videoClassificationToggles[i].gameObject.activeInHierarchy)
+                        if (videoClassificationToggles[toggleIndex].gameObject.activeInHierarchy)
                         {
-                            videoClassificationToggles[i].isOn = true;
+                            videoClassificationToggles[toggleIndex].isOn = true;
                         }
                         else
                             ChangeToOtherClass(curVideoClassID);
                     }
+                    toggleIndex++;
                 }
 
                 getResult = true;

@@ -50,7 +50,8 @@ public class FileManager : MonoBehaviour
         }
 
         fileList = new List<FileInfo>(new DirectoryInfo(dataPath).GetFiles("*", SearchOption.AllDirectories));
-
+        fileListString.Clear();
+        downloadList.Clear();
         for (int i = 0; i < fileList.Count; i++)
         {
             fileListString.Add(fileList[i].FullName.Replace("\\", "/"));

@@ -124,6 +124,7 @@ public class Function : MonoBehaviour
 
     private void OnDestroy()
     {
+        VCR_AVP.Instance.avp.Events.RemoveListener(OnMediaPlayerEvent);
         VCR_AVP.Instance.sphereBlack.GetComponent<MeshRenderer>().material.DOColor(Color.clear, VCR_AVP.Instance.sphereBlackDuration);
         VCR_AVP.Instance.sphereBlack.gameObject.SetActive(false);
     }
@@ -264,7 +265,7 @@ public class Function : MonoBehaviour
 
             menuButton.GetComponent<Image>().color = buttonSelectedColor;
         }
-        menuPageSlider.value = (float)1 / ((API.allVideoData.data.Count - 2)) * SelectedId;
+        menuPageSlider.value = 1 / ((API.allVideoData.data.Count - 3) * 1.0f) * (SelectedId - 1);
     }
 
     public void onVideoDetailClick()
@@ -281,7 +282,9 @@ public class Function : MonoBehaviour
         }
         if(Menu.activeInHierarchy)
         {
+            DestroyMenuPreview();
             Menu.SetActive(false);
+            Background.GetComponent<RectTransform>().offsetMax = new Vector2(0, -540);
             menuButton.GetComponent<Image>().color = buttonColor;
         }
 
