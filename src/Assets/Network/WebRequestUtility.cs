@@ -10,11 +10,7 @@ public class WebRequestUtility : Singleton<WebRequestUtility>
 {
     public void Get(string url, Dictionary<string, string> param, Action<string> callback)
     {
-        RequestApi requestApi = new RequestApi();
-        StartCoroutine(requestApi.GetResult(requestApi.GetRequest(url, param, null, (bool isError, string result) =>
-        {
-            callback(isError ? null : result);
-        })));
+        StartCoroutine(new RequestApi().GetRequest(url, param, null, (bool isError, string result) => callback(isError ? null : result)));
     }
 
     public void Post(string url, Dictionary<string, string> param, Action<string> callback)
