@@ -54,7 +54,7 @@ public class API : Singleton<API>
         }));
         GetServerVideoClassificationData(() =>
         {
-            Singleton<MenuManager>.Instance.curVideoClassID = Array.Find(allViewVideoClassificationDataMessage.data, d => d.cid != 11).cid;//设置第一个有按钮的分类为当前分类
+            MenuManager.Instance.curVideoClassID = Array.Find(allViewVideoClassificationDataMessage.data, d => d.cid != 11).cid;//设置第一个有按钮的分类为当前分类
         });
 
     }
@@ -190,11 +190,11 @@ public class API : Singleton<API>
         domainFileName = "domain.txt";
         string[] domainData = GetLocalToServerALLLineData(domainFileName);
 
-        if (Singleton<MenuManager>.Instance.curVideoTypeID == 1) domainData[0] += getAllViewPublishPostPath;
+        if (MenuManager.Instance.curVideoTypeID == 1) domainData[0] += getAllViewPublishPostPath;
         else domainData[0] += getAllViewVideoPostPath;
 
         Dictionary<string, string> curParams = GetLocalToServerDictionaryData(domainData);
-        if(Singleton<MenuManager>.Instance.curVideoTypeID == 2)  curParams.Add("category", Singleton<MenuManager>.Instance.curVideoClassID.ToString());
+        if(MenuManager.Instance.curVideoTypeID == 2)  curParams.Add("category", MenuManager.Instance.curVideoClassID.ToString());
         WebRequestUtility.Instance.Get(domainData[0], curParams, (string result) =>
         {
             ReadFromLocal = result == null;
@@ -440,11 +440,11 @@ public class API : Singleton<API>
     private void SetAuthorTip(int index)
     {
         GameObject tempTip = UIManager.OpenPanel("TipPanel", Vector3.zero, Vector3.zero, true);
-        tempTip.transform.SetParent(Singleton<UIManager>.Instance.Canvas.transform);
+        tempTip.transform.SetParent(UIManager.Instance.Canvas.transform);
         tempTip.transform.localPosition = Vector3.zero;
         tempTip.transform.localScale = Vector3.one * 0.2f;
         tempTip.transform.localEulerAngles = Vector3.zero;
-        VCR_AVP.Instance.SetToCamForward(Singleton<UIManager>.Instance.Canvas.transform, Vector3.up);
+        VCR_AVP.Instance.SetToCamForward(UIManager.Instance.Canvas.transform, Vector3.up);
         userAuthority = index;
         switch (index)
         {
@@ -559,7 +559,7 @@ public class API : Singleton<API>
             {
                 VCR_AVP.Instance.GetMenuPreviewImage();
             }
-            else if (Singleton<MenuManager>.Instance.gameObject.activeSelf) Singleton<MenuManager>.Instance.GetPreviewImage();
+            else if (MenuManager.Instance.gameObject.activeSelf) MenuManager.Instance.GetPreviewImage();
         });
     }
 
@@ -578,7 +578,7 @@ public class API : Singleton<API>
         FileManager.Instance.DoDownLoadFile(() => {
             print("下载后续资源完毕，可以开始操作");
             VCR_AVP.Instance.GetMenuPreviewImage();
-            if (Singleton<MenuManager>.Instance.gameObject.activeSelf) Singleton<MenuManager>.Instance.GetPreviewImage();
+            if (MenuManager.Instance.gameObject.activeSelf) MenuManager.Instance.GetPreviewImage();
 
         });
     }
@@ -604,11 +604,11 @@ public class API : Singleton<API>
                         }
                     }
                     print("VCR_AVP.Instance.selectedIndex: " + VCR_AVP.Instance.selectedIndex);
-                    Singleton<DataManager>.Instance.SetCurLanguage(VCR_AVP.Instance.screenProtetionConfig.lang);
+                    DataManager.Instance.SetCurLanguage(VCR_AVP.Instance.screenProtetionConfig.lang);
                 }
             }
         }
-        Singleton<MenuManager>.Instance.Init();
+        MenuManager.Instance.Init();
     }
     private MList AddData(MList mainVideo)
     {
@@ -749,7 +749,7 @@ public class API : Singleton<API>
 
     public void SetFunctionActive(Vector3 pos, Quaternion quaternion)
     {
-        if (Singleton<API>.Instance ==null || Singleton<API>.Instance.curState == 0) return;
+        if (API.Instance ==null || API.Instance.curState == 0) return;
 
         if (GameObject.FindGameObjectsWithTag("Function").Length == 0)
         {

@@ -25,12 +25,12 @@ public class AudioManager : Singleton<AudioManager>
         audioSource.Play();
         audioSource.time = time;
         print("AfterChangeAudioClip__SourceTime:" + audioSource.time);
-        Singleton<AudioManager>.Instance.mediaPlayer.Control.MuteAudio(true);
+        AudioManager.Instance.mediaPlayer.Control.MuteAudio(true);
     }
 
     public void PlayLocalSource()
     {
-        Singleton<AudioManager>.Instance.mediaPlayer.Control.MuteAudio(false);
+        AudioManager.Instance.mediaPlayer.Control.MuteAudio(false);
         audioSource.enabled = false;
     }
 

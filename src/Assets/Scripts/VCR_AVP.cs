@@ -59,7 +59,7 @@ public class VCR_AVP : MonoBehaviour
 
     public void GetCam()
     {
-        if (Singleton<InputManager>.Instance.curInputIndex == 0)
+        if (InputManager.Instance.curInputIndex == 0)
         {
             if (GameObject.Find("HVRCamera/Left Camera")!=null)
             {
@@ -189,20 +189,20 @@ public class VCR_AVP : MonoBehaviour
                 break;
             case MediaPlayerEvent.EventType.Stalled:
                 if (!mp.Control.IsPaused()) Stalled();
-                Singleton<PadNetWork>.Instance.PlayOrPauseSync(false);
+                PadNetWork.Instance.PlayOrPauseSync(false);
                 break;
             case MediaPlayerEvent.EventType.Unstalled:
                 UnStalled();
-                Singleton<PadNetWork>.Instance.PlayOrPauseSync(true);
+                PadNetWork.Instance.PlayOrPauseSync(true);
                 break;
             case MediaPlayerEvent.EventType.FinishedSeeking:
-                if (Singleton<PadNetWork>.Instance.padSyncPlay)
+                if (PadNetWork.Instance.padSyncPlay)
                 {
                     StartCoroutine(mp.Control.IsPlaying().DelayInvoke(() =>
                     {
                         print("--------------Seek完成并开始播放。");
-                        Singleton<PadNetWork>.Instance.PlayOrPauseSync(true); 
-                        Singleton<PadNetWork>.Instance.padSyncPlay = false;
+                        PadNetWork.Instance.PlayOrPauseSync(true); 
+                        PadNetWork.Instance.padSyncPlay = false;
                     }));
                 }
                 break;
@@ -218,7 +218,7 @@ public class VCR_AVP : MonoBehaviour
         Instance.GetCam();
         Instance.subtitleField.transform.localPosition = Instance.cam.rotation * subtitlePos;
         Instance.subtitleField.transform.localRotation = subtitleRot;
-        Singleton<API>.Instance.curState = 1;
+        API.Instance.curState = 1;
         if (playWithAndroidContinueVideo) PlayOnStart();
     }
     
@@ -246,7 +246,7 @@ public class VCR_AVP : MonoBehaviour
     {
         try
         {
-            if (stalled || Singleton<API>.Instance.curState != 2)
+            if (stalled || API.Instance.curState != 2)
             {
                 return;
             }
@@ -284,7 +284,7 @@ public class VCR_AVP : MonoBehaviour
         subtitleList = new List<string>();
         
         //判断当前视频是否有字幕，如果没有直接返回
-        if (!Singleton<API>.Instance.CheckHaveSubtilt(selectedIndex))
+        if (!API.Instance.CheckHaveSubtilt(selectedIndex))
         {
             print("字幕列表为空，视频ID为：" + API.allVideoData.data[selectedIndex].videoId);
             return;
@@ -293,18 +293,18 @@ public class VCR_AVP : MonoBehaviour
         print("selectedIndex : " + selectedIndex);
         
         //原本字幕判断逻辑：如果没有上个视频对应字幕语言，那么切换成数据列表中第0个字幕
-        if (string.IsNullOrEmpty(Singleton<DataManager>.Instance.curLanguage))
+        if (string.IsNullOrEmpty(DataManager.Instance.curLanguage))
         {
             for (int i = 0; i < API.allVideoData.data[selectedIndex].videoDetailList.Count; i++)
             {
-                print("lang: " +API.allVideoData.data[selectedIndex].videoDetailList[i].lang+ "    ;   CurLange  : " + Singleton<DataManager>.Instance.curLanguage);
-                if (API.allVideoData.data[selectedIndex].videoDetailList[i].lang == Singleton<DataManager>.Instance.curLanguage)
+                print("lang: " +API.allVideoData.data[selectedIndex].videoDetailList[i].lang+ "    ;   CurLange  : " + DataManager.Instance.curLanguage);
+                if (API.allVideoData.data[selectedIndex].videoDetailList[i].lang == DataManager.Instance.curLanguage)
                 {
                     if (!string.IsNullOrEmpty(API.allVideoData.data[selectedIndex].videoDetailList[i].subTitleUrl))
                     {
-                        Singleton<DataManager>.Instance.SetCurLanguage(Singleton<DataManager>.Instance.curLanguage);
-                        print("当前视频Index  ： " + selectedIndex + ",当前字幕语言Index为 ： "+Singleton<DataManager>.Instance.curLanguageIndex + "语言类型  ： " + API.allVideoData.data[selectedIndex].videoDetailList[Singleton<DataManager>.Instance.curLanguageIndex].lang);
-                        subtitleList = Singleton<API>.Instance.GetSubtitle(API.allVideoData.data[selectedIndex].videoDetailList[Singleton<DataManager>.Instance.curLanguageIndex].subTitleUrl);
+                        DataManager.Instance.SetCurLanguage(DataManager.Instance.curLanguage);
+                        print("当前视频Index  ： " + selectedIndex + ",当前字幕语言Index为 ： "+DataManager.Instance.curLanguageIndex + "语言类型  ： " + API.allVideoData.data[selectedIndex].videoDetailList[DataManager.Instance.curLanguageIndex].lang);
+                        subtitleList = API.Instance.GetSubtitle(API.allVideoData.data[selectedIndex].videoDetailList[DataManager.Instance.curLanguageIndex].subTitleUrl);
                         return;
                     }
                 }
@@ -312,15 +312,15 @@ public class VCR_AVP : MonoBehaviour
 
                 
             print("字幕列表无对应上个视频的语言类型切换成0，视频ID为：" + API.allVideoData.data[selectedIndex].videoId);
-            Singleton<DataManager>.Instance.SetCurLanguage(API.allVideoData.data[selectedIndex].videoDetailList[0].lang);
+            DataManager.Instance.SetCurLanguage(API.allVideoData.data[selectedIndex].videoDetailList[0].lang);
             subtitleList =
-                Singleton<API>.Instance.GetSubtitle(API.allVideoData.data[selectedIndex].videoDetailList[0].subTitleUrl);
+                API.Instance.GetSubtitle(API.allVideoData.data[selectedIndex].videoDetailList[0].subTitleUrl);
         }
-        else if (API.allVideoData.data[selectedIndex].videoDetailList.Count > Singleton<DataManager>.Instance.curLanguageIndex && !string.IsNullOrEmpty(API.allVideoData.data[selectedIndex].videoDetailList[Singleton<DataManager>.Instance.curLanguageIndex].subTitleUrl))
+        else if (API.allVideoData.data[selectedIndex].videoDetailList.Count > DataManager.Instance.curLanguageIndex && !string.IsNullOrEmpty(API.allVideoData.data[selectedIndex].videoDetailList[DataManager.Instance.curLanguageIndex].subTitleUrl))
         {
             
             subtitleList =
-                Singleton<API>.Instance.GetSubtitle(API.allVideoData.data[selectedIndex].videoDetailList[Singleton<DataManager>.Instance.curLanguageIndex].subTitleUrl);
+                API.Instance.GetSubtitle(API.allVideoData.data[selectedIndex].videoDetailList[DataManager.Instance.curLanguageIndex].subTitleUrl);
         }
         else
         {
@@ -333,9 +333,9 @@ public class VCR_AVP : MonoBehaviour
             }
 
             if (index == -1) return;
-            Singleton<DataManager>.Instance.SetCurLanguage(API.allVideoData.data[selectedIndex].videoDetailList[index].lang);
+            DataManager.Instance.SetCurLanguage(API.allVideoData.data[selectedIndex].videoDetailList[index].lang);
             subtitleList =
-                Singleton<API>.Instance.GetSubtitle(API.allVideoData.data[selectedIndex].videoDetailList[index].subTitleUrl);
+                API.Instance.GetSubtitle(API.allVideoData.data[selectedIndex].videoDetailList[index].subTitleUrl);
         }
 
         Instance.GetCam();
@@ -386,7 +386,7 @@ public class VCR_AVP : MonoBehaviour
                 {
                     if (i >= 0 && i < API.allVideoData.data.Count)
                     {
-                        if ((Singleton<API>.Instance.videoTextures != null) && (i < Singleton<API>.Instance.videoTextures.Length) && (Singleton<API>.Instance.videoTextures[i] != null)) Singleton<API>.Instance.videoTextures[i] = null;
+                        if ((API.Instance.videoTextures != null) && (i < API.Instance.videoTextures.Length) && (API.Instance.videoTextures[i] != null)) API.Instance.videoTextures[i] = null;
                     }
                 }
             }
@@ -399,7 +399,7 @@ public class VCR_AVP : MonoBehaviour
                     StartCoroutine(
                         (Mathf.Abs(index - Function.selectedid) * 0.33f).DelayInvoke(() =>
                         {
-                            StartCoroutine(Singleton<API>.Instance.GetImage(API.allVideoData.data[index].image,
+                            StartCoroutine(API.Instance.GetImage(API.allVideoData.data[index].image,
                                 index, () =>
                                 {
                                     if (Function.Instance)
@@ -419,7 +419,7 @@ public class VCR_AVP : MonoBehaviour
                 {
                     if (i >= 0 && i < API.allVideoData.data.Count)
                     {
-                        if ((Singleton<API>.Instance.videoTextures != null) && (i < Singleton<API>.Instance.videoTextures.Length) && (Singleton<API>.Instance.videoTextures[i] != null)) Singleton<API>.Instance.videoTextures[i] = null;
+                        if ((API.Instance.videoTextures != null) && (i < API.Instance.videoTextures.Length) && (API.Instance.videoTextures[i] != null)) API.Instance.videoTextures[i] = null;
                     }
                 }
             }
@@ -431,7 +431,7 @@ public class VCR_AVP : MonoBehaviour
                     StartCoroutine(
                         (Mathf.Abs(index - Function.selectedid) * 0.33f).DelayInvoke(() =>
                         {
-                            StartCoroutine(Singleton<API>.Instance.GetImage(API.allVideoData.data[index].image,
+                            StartCoroutine(API.Instance.GetImage(API.allVideoData.data[index].image,
                                 index, () =>
                                 {
                                     if (Function.Instance)
@@ -487,7 +487,7 @@ public class VCR_AVP : MonoBehaviour
                 }
             }
 
-            Singleton<DataManager>.Instance.SetCurLanguage(index);
+            DataManager.Instance.SetCurLanguage(index);
             SetVideoPath(selectedIndex, index);
 
             print("安卓端视频ID为： " + screenProtetionConfig.videoId + "安卓端语言为： " + screenProtetionConfig.lang + "；安卓端已播放的时间为： " + currentTime);
@@ -519,8 +519,8 @@ public class VCR_AVP : MonoBehaviour
         stalled = false;
         if (Function.Instance) Function.Instance.loadingRotateIcon.gameObject.SetActive(false);
         currentTime = 0;
-        Singleton<PadNetWork>.Instance.firstDelay = true;
-        Singleton<API>.Instance.curState = 2;
+        PadNetWork.Instance.firstDelay = true;
+        API.Instance.curState = 2;
         OnOpenVideoFile();
     }
     
@@ -534,10 +534,10 @@ public class VCR_AVP : MonoBehaviour
             if (avpAudio) avpAudio.CloseVideo();
             return;
         }
-        if (Singleton<API>.Instance.localVideoName != null && Singleton<API>.Instance.localVideoName.Count > 0 && Singleton<API>.Instance.CheckVideoLocalHas(API.allVideoData.data[selectedIndex].videoId.ToString()))
+        if (API.Instance.localVideoName != null && API.Instance.localVideoName.Count > 0 && API.Instance.CheckVideoLocalHas(API.allVideoData.data[selectedIndex].videoId.ToString()))
         {
-            avp.m_VideoPath = Instance.GetAndroidContextInternalFilesDir() + Singleton<API>.Instance.localVideoName[API.allVideoData.data[selectedIndex].videoId.ToString()];
-            if (avpAudio) avpAudio.m_VideoPath = Instance.GetAndroidContextInternalFilesDir() + Singleton<API>.Instance.localVideoName[API.allVideoData.data[selectedIndex].videoId.ToString()];
+            avp.m_VideoPath = Instance.GetAndroidContextInternalFilesDir() + API.Instance.localVideoName[API.allVideoData.data[selectedIndex].videoId.ToString()];
+            if (avpAudio) avpAudio.m_VideoPath = Instance.GetAndroidContextInternalFilesDir() + API.Instance.localVideoName[API.allVideoData.data[selectedIndex].videoId.ToString()];
             print("本地存在视频文件 ： " + avp.m_VideoPath);
             if (avpAudio) LoadVideosByPath(avp.m_VideoPath, avpAudio.m_VideoPath, false);
             else LoadVideosByPath(avp.m_VideoPath, avp.m_VideoPath, false);
@@ -692,14 +692,14 @@ public class VCR_AVP : MonoBehaviour
     {
         selectedIndex = selectedIndex + 1 > (API.allVideoData.data.Count - 1) ? 0 : selectedIndex + 1;
         Function.SelectedId = selectedIndex;
-        Singleton<MenuManager>.Instance.ChangeToPlay((int) API.allVideoData.data[selectedIndex].videoId, null, true, 0L);
+        MenuManager.Instance.ChangeToPlay((int) API.allVideoData.data[selectedIndex].videoId, null, true, 0L);
     }
 
     public void Previous()
     {
         selectedIndex = selectedIndex - 1 < 0 ? API.allVideoData.data.Count - 1 : selectedIndex - 1;
         Function.SelectedId = selectedIndex;
-        Singleton<MenuManager>.Instance.ChangeToPlay((int) API.allVideoData.data[selectedIndex].videoId, null, true, 0L);
+        MenuManager.Instance.ChangeToPlay((int) API.allVideoData.data[selectedIndex].videoId, null, true, 0L);
     }
 
     /// <summary>
@@ -710,7 +710,7 @@ public class VCR_AVP : MonoBehaviour
     public void ChangeToOtherVideo(int OtherVideoIndex, Action endcall)
     {
         Destroy(GameObject.FindGameObjectWithTag("Function"));
-        if (Singleton<API>.Instance.OpenFunctionButton)Singleton<API>.Instance.OpenFunctionButton.gameObject.SetActive(true);
+        if (API.Instance.OpenFunctionButton)API.Instance.OpenFunctionButton.gameObject.SetActive(true);
         if (selectedIndex != OtherVideoIndex)
         {
             avp.Control.Stop();
@@ -728,15 +728,15 @@ public class VCR_AVP : MonoBehaviour
 
         CurrentVideoInfo = API.allVideoData.data[selectedIndex];
 
-        if (Singleton<API>.Instance.dataType == 2)
+        if (API.Instance.dataType == 2)
         {
-            Singleton<API>.Instance.GetServerVideoDetailData(Singleton<MenuManager>.Instance.curVideoTypeID,
+            API.Instance.GetServerVideoDetailData(MenuManager.Instance.curVideoTypeID,
                 (int) API.allVideoData.data[selectedIndex].videoId, (curVideoDetial) =>
                 {
                     print("已获取视频详细信息，视频详细信息ID： " + curVideoDetial.data.id + " ;   视频详细title: " + curVideoDetial.data.title);
                     int type = 0;
                     int bitrate = 0;
-                    if (Singleton<MenuManager>.Instance.curVideoTypeID == (int) VideoType.Video2D)
+                    if (MenuManager.Instance.curVideoTypeID == (int) VideoType.Video2D)
                     {
                         type = 10;
                         bitrate = 8000;
@@ -751,19 +751,19 @@ public class VCR_AVP : MonoBehaviour
                     {
                         if (curVideoDetial.data.files[i].type == type && curVideoDetial.data.files[i].bitrate == bitrate)
                         {
-                            avp.m_VideoPath = Singleton<API>.Instance.resDoMainPath +
+                            avp.m_VideoPath = API.Instance.resDoMainPath +
                                               curVideoDetial.data.files[i].filePath;
                         }
                         
                         if ( curVideoDetial.data.files[i].type == (int)VideoFileType.Subtile)
                         {
-                            CurrentVideoInfo.videoDetailList[0].subTitleUrl = Singleton<API>.Instance.resDoMainPath + curVideoDetial.data.files[i].filePath;
+                            CurrentVideoInfo.videoDetailList[0].subTitleUrl = API.Instance.resDoMainPath + curVideoDetial.data.files[i].filePath;
                             API.allVideoData.data[selectedIndex].videoDetailList[0].subTitleUrl =
-                                Singleton<API>.Instance.resDoMainPath + curVideoDetial.data.files[i].filePath;
+                                API.Instance.resDoMainPath + curVideoDetial.data.files[i].filePath;
                         }
                     }
 
-                    Singleton<API>.Instance.DownPartAssets(selectedIndex);
+                    API.Instance.DownPartAssets(selectedIndex);
                     ClearSubtitle();
                     Play();
                     if ( endcall != null)
@@ -774,8 +774,8 @@ public class VCR_AVP : MonoBehaviour
         }
         else
         {
-            avp.m_VideoPath = GetVideoPathByIndex(selectedIndex, Singleton<DataManager>.Instance.curLanguageIndex);
-            Singleton<API>.Instance.DownPartAssets(selectedIndex);
+            avp.m_VideoPath = GetVideoPathByIndex(selectedIndex, DataManager.Instance.curLanguageIndex);
+            API.Instance.DownPartAssets(selectedIndex);
             ClearSubtitle();
             Play();
             if (endcall != null) endcall();

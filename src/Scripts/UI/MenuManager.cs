@@ -791,15 +791,15 @@ public class MenuManager : Singleton<MenuManager>
 
     public void TypeAndUISync(int videoType, System.Action callback = null)
     {
-        if (Singleton<MenuManager>.Instance.tyipeToggles[videoType - 1].gameObject.activeInHierarchy)
+        if (MenuManager.Instance.tyipeToggles[videoType - 1].gameObject.activeInHierarchy)
         {
             print("-----PAD端操作 ： 返回桌面,保持Type和UI同步");
-            Singleton<MenuManager>.Instance.tyipeToggles[videoType - 1].isOn = true;
+            MenuManager.Instance.tyipeToggles[videoType - 1].isOn = true;
         }
         else
         {
             print("-----PAD端操作 ： 后台同步，保持Type和UI同步");
-            API.Instance.StartCoroutine(Singleton<MenuManager>.Instance.ChangeToOtherType(videoType, () =>
+            API.Instance.StartCoroutine(MenuManager.Instance.ChangeToOtherType(videoType, () =>
             {
                 if (callback != null)
                 {

@@ -32,7 +32,7 @@ public class VideoItemsGroup : MonoBehaviour
             else
                 videoItem.thumbnail.texture = null;
 
-            videoItem.onClick = () => { Singleton<MenuManager>.Instance.ChangeToPlay((int)API.allVideoData.data[index].videoId, null, true, 0); };
+            videoItem.onClick = () => { MenuManager.Instance.ChangeToPlay((int)API.allVideoData.data[index].videoId, null, true, 0); };
         }
     }
 }

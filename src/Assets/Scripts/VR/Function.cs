@@ -135,7 +135,7 @@ public class Function : MonoBehaviour
         PlayButtonControl(VCR_AVP.Instance.avp.Control.IsPlaying());
         if (SelectedId == 0)
             SelectedId = VCR_AVP.Instance.selectedIndex;
-        if (Singleton<API>.Instance.videoTextures != null)
+        if (API.Instance.videoTextures != null)
         {
             if (SelectedId <= 1)
             {
@@ -149,7 +149,7 @@ public class Function : MonoBehaviour
 
         loadingRotateIcon.gameObject.SetActive(false);
 
-        if (!Singleton<API>.Instance.CheckHaveSubtilt(VCR_AVP.Instance.curPlayIndex))
+        if (!API.Instance.CheckHaveSubtilt(VCR_AVP.Instance.curPlayIndex))
             langButton.interactable = false;
         else
             langButton.interactable = true;
@@ -175,16 +175,16 @@ public class Function : MonoBehaviour
     #region 播放/暂停
     public void onPlayClick()
     {
-        if (Singleton<PadNetWork>.Instance)
-            Singleton<PadNetWork>.Instance.PlayOrPauseSync(false);
+        if (PadNetWork.Instance)
+            PadNetWork.Instance.PlayOrPauseSync(false);
         VCR_AVP.Instance.Pause();
         PlayButtonControl(false);
     }
 
     public void onPauseClick()
     {
-        if (Singleton<PadNetWork>.Instance)
-            Singleton<PadNetWork>.Instance.PlayOrPauseSync(true);
+        if (PadNetWork.Instance)
+            PadNetWork.Instance.PlayOrPauseSync(true);
         VCR_AVP.Instance.ContinuePlay();
         PlayButtonControl(true);
     }
@@ -259,7 +259,7 @@ public class Function : MonoBehaviour
             Background.GetComponent<RectTransform>().offsetMax = new Vector2(0, -220);
         
             SetMenuPreviewsImage(0, SelectedId);
-            Singleton<API>.Instance.DownPartAssets(SelectedId);
+            API.Instance.DownPartAssets(SelectedId);
 
             UpdateMenu(0);
 
@@ -298,7 +298,7 @@ public class Function : MonoBehaviour
             videoDetailPanel.gameObject.SetActive(true);
             videoDetailButton.GetComponent<Image>().color = buttonSelectedColor;
             videoDetailPanel.Open(API.allVideoData.data[SelectedId].title, API.allVideoData.data[SelectedId].pubDesc, API.allVideoData.data[SelectedId].description, API.allVideoData.data[SelectedId].pubTime.ToString()
-                , API.allVideoData.data[SelectedId].pubName, Singleton<API>.Instance.videoTextures[SelectedId]);
+                , API.allVideoData.data[SelectedId].pubName, API.Instance.videoTextures[SelectedId]);
         }
     }
 
@@ -331,7 +331,7 @@ public class Function : MonoBehaviour
             SelectedId = API.allVideoData.data.Count - 2;
             SetMenuPreviewsImage(1, SelectedId);
         }
-        Singleton<API>.Instance.DownPartAssets(SelectedId);
+        API.Instance.DownPartAssets(SelectedId);
         StartCoroutine(Extensions.DelayInvoke(menuPreviewMoveDuration, () => {
             UpdateMenu(1);
         }));
@@ -350,7 +350,7 @@ public class Function : MonoBehaviour
             SelectedId = 1;
             SetMenuPreviewsImage(-1, SelectedId);
         }
-        Singleton<API>.Instance.DownPartAssets(SelectedId);
+        API.Instance.DownPartAssets(SelectedId);
         StartCoroutine(Extensions.DelayInvoke(menuPreviewMoveDuration, () => {
             UpdateMenu(-1);
         }));
@@ -439,7 +439,7 @@ public class Function : MonoBehaviour
     public void OnLanguageSelect()
     {
         Toggle toggle = langs.ActiveToggles().First();
-        if (langSelect[Singleton<DataManager>.Instance.curLanguageIndex] == toggle)
+        if (langSelect[DataManager.Instance.curLanguageIndex] == toggle)
             return;
 
         int i = -1;
@@ -449,12 +449,12 @@ public class Function : MonoBehaviour
             {
                 i = j;
                 langSelect[i].GetComponentInChildren<LangeOptionButton>().Select();
-                Singleton<DataManager>.Instance.SetCurLanguage(VCR_AVP.Instance.CurrentVideoInfo.videoDetailList[i].lang);
+                DataManager.Instance.SetCurLanguage(VCR_AVP.Instance.CurrentVideoInfo.videoDetailList[i].lang);
 
-                print("当前语言Index为： " + Singleton<DataManager>.Instance.curLanguageIndex + ";语言类型为  ：  " + VCR_AVP.Instance.CurrentVideoInfo.videoDetailList[Singleton<DataManager>.Instance.curLanguageIndex].lang);
+                print("当前语言Index为： " + DataManager.Instance.curLanguageIndex + ";语言类型为  ：  " + VCR_AVP.Instance.CurrentVideoInfo.videoDetailList[DataManager.Instance.curLanguageIndex].lang);
                 if (Instance && Instance.curTipText)
                 {
-                    string tipValue = "已經切換至 语言：" + VCR_AVP.Instance.CurrentVideoInfo.videoDetailList[Singleton<DataManager>.Instance.curLanguageIndex].langName;
+                    string tipValue = "已經切換至 语言：" + VCR_AVP.Instance.CurrentVideoInfo.videoDetailList[DataManager.Instance.curLanguageIndex].langName;
                     Instance.SetCurTip(tipValue);
                     StartCoroutine(Extensions.DelayInvoke(4, () => {
                         if (Instance && Instance.curTipText)
@@ -464,7 +464,7 @@ public class Function : MonoBehaviour
                 }
                 VCR_AVP.Instance.ClearSubtitle();
 
-                StartCoroutine(VCR_AVP.Instance.ChangeToOtherLangVideoURL(VCR_AVP.Instance.CurrentVideoInfo.videoDetailList[Singleton<DataManager>.Instance.curLanguageIndex].videoUrl));
+                StartCoroutine(VCR_AVP.Instance.ChangeToOtherLangVideoURL(VCR_AVP.Instance.CurrentVideoInfo.videoDetailList[DataManager.Instance.curLanguageIndex].videoUrl));
 
                 VCR_AVP.Instance.GetSubtitle();
 
@@ -609,8 +609,8 @@ public class Function : MonoBehaviour
                 { continue; }
                 dIndex++;
                 thisPreviews[dIndex].SetData(VideoIndex, API.allVideoData.data[VideoIndex]);
-                if (Singleton<API>.Instance.videoTextures.Length > VideoIndex && Singleton<API>.Instance.videoTextures[VideoIndex] && Singleton<API>.Instance.videoTextures[VideoIndex] != null)
-                    thisPreviews[dIndex].texture.texture = Singleton<API>.Instance.videoTextures[VideoIndex];
+                if (API.Instance.videoTextures.Length > VideoIndex && API.Instance.videoTextures[VideoIndex] && API.Instance.videoTextures[VideoIndex] != null)
+                    thisPreviews[dIndex].texture.texture = API.Instance.videoTextures[VideoIndex];
                 else
                     print("视频预览图缺失 ： " + VideoIndex);
 
@@ -752,10 +752,10 @@ public class Function : MonoBehaviour
         {
             if (item.texture.texture == null)
             {
-                if (Singleton<API>.Instance.videoTextures[item.elementID] && Singleton<API>.Instance.videoTextures[item.elementID] != null)
+                if (API.Instance.videoTextures[item.elementID] && API.Instance.videoTextures[item.elementID] != null)
                 {
                     item.SetData(item.elementID, API.allVideoData.data[item.elementID]);
-                    item.texture.texture = Singleton<API>.Instance.videoTextures[item.elementID];
+                    item.texture.texture = API.Instance.videoTextures[item.elementID];
                 }
                 else
                 {
@@ -777,27 +777,27 @@ public class Function : MonoBehaviour
     /// </summary>
     public void BackToMenu(bool sync = false)
     {
-        Singleton<MenuManager>.Instance.mainCanvas.SetActive(true);
-        Singleton<MenuManager>.Instance.menuPanel.SetActive(true);
-        Singleton<MenuManager>.Instance.configPanel.SetActive(false);
+        MenuManager.Instance.mainCanvas.SetActive(true);
+        MenuManager.Instance.menuPanel.SetActive(true);
+        MenuManager.Instance.configPanel.SetActive(false);
         VCR_AVP.Instance.avp.Stop();
         VCR_AVP.Instance.avp.CloseVideo();
         VCR_AVP.Instance.ClearSubtitle();
         VCR_AVP.Instance.sphere.gameObject.SetActive(false);
-        Singleton<API>.Instance.curState = 0;
-        if (Singleton<API>.Instance.OpenFunctionButton)
-            Singleton<API>.Instance.OpenFunctionButton.gameObject.SetActive(false);
-        if (sync && Singleton<PadNetWork>.Instance)
-            Singleton<PadNetWork>.Instance.BackToMenu();
+        API.Instance.curState = 0;
+        if (API.Instance.OpenFunctionButton)
+            API.Instance.OpenFunctionButton.gameObject.SetActive(false);
+        if (sync && PadNetWork.Instance)
+            PadNetWork.Instance.BackToMenu();
 
-        Singleton<MenuManager>.Instance.SetInputMaskActive(0f, true);
+        MenuManager.Instance.SetInputMaskActive(0f, true);
 
-        Singleton<MenuManager>.Instance.StartCoroutine(Extensions.DelayInvoke(.5f, () =>
+        MenuManager.Instance.StartCoroutine(Extensions.DelayInvoke(.5f, () =>
         {
-            Singleton<MenuManager>.Instance.TypeAndUISync(Singleton<MenuManager>.Instance.curVideoTypeID, null);
+            MenuManager.Instance.TypeAndUISync(MenuManager.Instance.curVideoTypeID, null);
         }));
 
-        Singleton<MenuManager>.Instance.SetInputMaskActive(2f, false);
+        MenuManager.Instance.SetInputMaskActive(2f, false);
 
         Destroy(GameObject.FindGameObjectWithTag("Function"));
     }
@@ -806,8 +806,8 @@ public class Function : MonoBehaviour
     {
         Destroy(GameObject.FindGameObjectWithTag("Function"));
 
-        if (Singleton<API>.Instance.OpenFunctionButton)
-            Singleton<API>.Instance.OpenFunctionButton.gameObject.SetActive(true);
+        if (API.Instance.OpenFunctionButton)
+            API.Instance.OpenFunctionButton.gameObject.SetActive(true);
     }
 
     public void GetVideoProgress()

@@ -39,7 +39,7 @@ public class DynamicBase : MonoBehaviour
                 toSyncTime = 0;
             }
         }
-        if (!clientSync&&(Singleton<NetWorkManager>.Instance != null) && (Singleton<NetWorkManager>.Instance.curNetType == NetType.SERVER))
+        if (!clientSync&&(NetWorkManager.Instance != null) && (NetWorkManager.Instance.curNetType == NetType.SERVER))
         {
             if (TCPServerNetManager.self == null)
                 return;
@@ -62,20 +62,20 @@ public class DynamicBase : MonoBehaviour
     }
     public virtual void clientRequestDestroySelf()
     {
-        if (Singleton<NetWorkManager>.Instance.curNetType == NetType.CLIENT)
+        if (NetWorkManager.Instance.curNetType == NetType.CLIENT)
             TCPClientNetManager.self.Write(3, 10,netId);
     }
     public virtual void destroySelf()
     {
-        if (Singleton<NetWorkManager>.Instance.curNetType == NetType.SERVER)
+        if (NetWorkManager.Instance.curNetType == NetType.SERVER)
         {
             TCPServerNetManager.self.Brocast(3, 10, netId);
         }
 
         Factory.poolManager.Destory(dynamicType + specificType.ToString(), gameObject);
 
-        if (Singleton<NetWorkManager>.Instance.dynamicBase.ContainsKey(netId))
-            Singleton<NetWorkManager>.Instance.dynamicBase.Remove(netId);
+        if (NetWorkManager.Instance.dynamicBase.ContainsKey(netId))
+            NetWorkManager.Instance.dynamicBase.Remove(netId);
         else
         {
             print("移除不存在的DynamicBase, ID ： " + netId);
@@ -105,7 +105,7 @@ public class DynamicBase : MonoBehaviour
                     animator.SetInteger(stateName, (int)state);
                 }
             }
-            if (Singleton<TcpNetManager>.Instance.curNetType == NetType.SERVER && TCPServerNetManager.self != null)
+            if (TcpNetManager.Instance.curNetType == NetType.SERVER && TCPServerNetManager.self != null)
                 StateSend(state, stateName);
             if (endCall != null)
                 endCall();

@@ -27,7 +27,7 @@ public class MyElementUI : MonoBehaviour
 
     public void onPreviewClick()
     {
-        Singleton<MenuManager>.Instance.ChangeToPlay((int)API.allVideoData.data[elementID].videoId, null, true, 0L);
+        MenuManager.Instance.ChangeToPlay((int)API.allVideoData.data[elementID].videoId, null, true, 0L);
     }
     public void onHoverPreview(bool enter)
     {
