@@ -749,7 +749,7 @@ public class API : Singleton<API>
 
     public void SetFunctionActive(Vector3 pos, Quaternion quaternion)
     {
-        if (API.Instance ==null || API.Instance.curState == 0) return;
+        if (API.Instance ==null || API.Instance.curState == (int)CurState.CONFIG) return;
 
         if (GameObject.FindGameObjectsWithTag("Function").Length == 0)
         {

@@ -246,7 +246,7 @@ public class VCR_AVP : MonoBehaviour
     {
         try
         {
-            if (stalled || API.Instance.curState != 2)
+            if (stalled || API.Instance.curState != (int)CurState.PLAY)
             {
                 return;
             }
@@ -520,7 +520,7 @@ public class VCR_AVP : MonoBehaviour
         if (Function.Instance) Function.Instance.loadingRotateIcon.gameObject.SetActive(false);
         currentTime = 0;
         PadNetWork.Instance.firstDelay = true;
-        API.Instance.curState = 2;
+        API.Instance.curState = (int)CurState.PLAY;
         OnOpenVideoFile();
     }
     

@@ -23,7 +23,7 @@ public class TCPServerNetLogic : ITcpServerLogic
     {
         Debug.Log("IP: " + token.connectSocket.RemoteEndPoint + ";       ID为   ：  " + (NetWorkManager.Instance.tokenToId.ContainsKey(token) ? NetWorkManager.Instance.tokenToId[token].ToString() : "-") + " 的玩家退出了，退出原因为  ：  " + error);
         ServerSocketModel model = new ServerSocketModel();
-        model.data = new SocketModel(1, GameProtocol.NULL, error);
+        model.data = new SocketModel(NetProtocol.OFFLINE, GameProtocol.NULL, error);
         model.userToken = token;
         messageList.Push(model);
     }
@@ -32,7 +32,7 @@ public class TCPServerNetLogic : ITcpServerLogic
     {
         Debug.Log("id为:" + token.connectSocket.RemoteEndPoint + "的玩家连入");
         ServerSocketModel model = new ServerSocketModel();
-        model.data = new SocketModel(2, GameProtocol.CONNECT_CONNECTED, GameProtocol.NULL);
+        model.data = new SocketModel(NetProtocol.CONNECT, GameProtocol.CONNECT_CONNECTED, GameProtocol.NULL);
         model.userToken = token;
         messageList.Push(model);
 

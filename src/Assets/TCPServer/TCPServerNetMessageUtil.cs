@@ -39,7 +39,7 @@ public class TCPServerNetMessageUtil : MonoBehaviour
     
         #region BottomConnect
 
-        if (model.data.type == 2)
+        if (model.data.type == NetProtocol.CONNECT)
         {
             int command = model.data.command;
             switch (command)
@@ -76,7 +76,7 @@ public class TCPServerNetMessageUtil : MonoBehaviour
                     break;
             }
         }
-        else if (model.data.type == 1)
+        else if (model.data.type == NetProtocol.OFFLINE)
         {
             Debug.Log(model.data.getMessage<string>());
             if (NetWorkManager.Instance != null)
@@ -84,7 +84,7 @@ public class TCPServerNetMessageUtil : MonoBehaviour
                 if (NetWorkManager.Instance.tokenToId.ContainsKey(model.userToken))
                 {
                     int userID = NetWorkManager.Instance.tokenToId[model.userToken];
-                    TCPServerNetManager.self.Brocast(1, 0, userID);
+                    TCPServerNetManager.self.Brocast(NetProtocol.OFFLINE, 0, userID);
                 }
             }
         }

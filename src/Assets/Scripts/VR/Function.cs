@@ -784,7 +784,7 @@ public class Function : MonoBehaviour
         VCR_AVP.Instance.avp.CloseVideo();
         VCR_AVP.Instance.ClearSubtitle();
         VCR_AVP.Instance.sphere.gameObject.SetActive(false);
-        API.Instance.curState = 0;
+        API.Instance.curState = (int)CurState.CONFIG;
         if (API.Instance.OpenFunctionButton)
             API.Instance.OpenFunctionButton.gameObject.SetActive(false);
         if (sync && PadNetWork.Instance)

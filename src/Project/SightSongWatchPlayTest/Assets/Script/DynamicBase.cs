@@ -35,7 +35,7 @@ public class DynamicBase : MonoBehaviour
                 td.id = netId;
                 td.pos = SimpleVector3Data.ToSimple(transform.position);
                 td.rot = SimpleVector3Data.ToSimple(transform.eulerAngles);
-                TCPClientNetManager.self.Write(3, 4, td);
+                TCPClientNetManager.self.Write(NetProtocol.SYNC, GameProtocol.SYNC_TRASFORM, td);
                 toSyncTime = 0;
             }
         }
@@ -49,7 +49,7 @@ public class DynamicBase : MonoBehaviour
                 td.id = netId;
                 td.pos = SimpleVector3Data.ToSimple(transform.position);
                 td.rot = SimpleVector3Data.ToSimple(transform.eulerAngles);
-                TCPServerNetManager.self.Brocast(3, 4, td);
+                TCPServerNetManager.self.Brocast(NetProtocol.SYNC, GameProtocol.SYNC_TRASFORM, td);
                 toSyncTime = 0;
             }
         }
@@ -63,13 +63,13 @@ public class DynamicBase : MonoBehaviour
     public virtual void clientRequestDestroySelf()
     {
         if (NetWorkManager.Instance.curNetType == NetType.CLIENT)
-            TCPClientNetManager.self.Write(3, 10,netId);
+            TCPClientNetManager.self.Write(NetProtocol.SYNC, GameProtocol.SYNC_DESTROY,netId);
     }
     public virtual void destroySelf()
     {
         if (NetWorkManager.Instance.curNetType == NetType.SERVER)
         {
-            TCPServerNetManager.self.Brocast(3, 10, netId);
+            TCPServerNetManager.self.Brocast(NetProtocol.SYNC, GameProtocol.SYNC_DESTROY, netId);
         }
 
         Factory.poolManager.Destory(dynamicType + specificType.ToString(), gameObject);
@@ -118,7 +118,7 @@ public class DynamicBase : MonoBehaviour
         tsd.twoInt = (int)state;
         tsd.oneString = stateName;
 
-        TCPServerNetManager.self.Brocast(3, 9,tsd);//广播动画
+        TCPServerNetManager.self.Brocast(NetProtocol.SYNC, GameProtocol.SYNC_DYNAMICSTATE,tsd);//广播动画
     }
     public virtual void StateRec(TwoIntStringData hsd, EndCall endCall = null)
     {

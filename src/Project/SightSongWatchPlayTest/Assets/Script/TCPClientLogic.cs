@@ -35,7 +35,7 @@ public class TCPClientLogic : MonoBehaviour {
 			isConnect = TCPClientNetManager.self.client.Connect (ConnectServerIP, 10102);
 		}
 		//连接上服务器 向服务器发送消息 告诉服务器我已经连接上了
-		TCPClientNetManager.self.Write (2, -1, 0);
+		TCPClientNetManager.self.Write (NetProtocol.CONNECT, GameProtocol.CONNECT_CONNECTED, 0);
 		print ("Connected");
 	}
 	void OnApplicationQuit(){
@@ -111,13 +111,13 @@ public class TCPClientNetMessageUtil : MonoBehaviour{
 	protected void MessageReceived(SocketModel model) {
 		if (model.type == NetProtocol.CONNECT) {//消息类型为 客户端发来的连接协议
 			switch (model.command) {
-			case -1: {//如果是 初始化客户端ID
+			case GameProtocol.CONNECT_CONNECTED: {//如果是 初始化客户端ID
 					int playerID = model.getMessage<int>();
 					//获取id 保存
 					Debug.Log ("我是客户端,我的ID是  ：  "+ playerID);
 					NetWorkManager.Instance.selfInfo = new PlayerInfoData (playerID, "zz");
 					//把名称传递过去
-					TCPClientNetManager.self.Write (NetProtocol.SYNC, 2, NetWorkManager.Instance.selfInfo);
+					TCPClientNetManager.self.Write (NetProtocol.SYNC, GameProtocol.SYNC_ADDPLAYER, NetWorkManager.Instance.selfInfo);
 					break;
 				}
 			}
@@ -126,7 +126,7 @@ public class TCPClientNetMessageUtil : MonoBehaviour{
         {
             switch (model.command)
             {
-                case 2:
+                case GameProtocol.SYNC_ADDPLAYER:
                     {
                         print("连接成功，创建幽灵体");
 
