@@ -10,9 +10,7 @@ public class CommonUtility
 		{
 			using (var objActivity = unityClass.GetStatic<AndroidJavaObject>("currentActivity"))
 			{
-				AndroidJavaObject[] externalFilesDirArray = new AndroidJavaObject[100];
-
-				externalFilesDirArray = objActivity.Call<AndroidJavaObject[]>("getExternalFilesDirs", new object[] { null });
+				AndroidJavaObject[] externalFilesDirArray = objActivity.Call<AndroidJavaObject[]>("getExternalFilesDirs", new object[] { null });
 
 				AndroidJavaObject emulated = null;
 				AndroidJavaObject removable = null;

@@ -369,7 +369,7 @@ public class API : Singleton<API>
                         vdz0.langName = "中文";
                         vd.description = tt4.data.list[i].intro;
                         vd.title = tt4.data.list[i].title;
-                        vd.videoId = long.Parse(tt4.data.list[i].id.ToString());
+                        vd.videoId = tt4.data.list[i].id;
                         localVideoName.Add(vd.videoId.ToString(), tt4.data.list[i].id + ".mp4");
                         _webData.data.Add(vd);
                     }
@@ -423,7 +423,7 @@ public class API : Singleton<API>
                 {
                     if (allVideoData.data[i].videoId == long.Parse(VCR_AVP.Instance.screenProtetionConfig.videoId))
                     {
-                        GetPartAssetsDown(allVideoData.data.IndexOf(allVideoData.data[i]));
+                        GetPartAssetsDown(i);
                         return;
                     }
                 }
@@ -468,8 +468,7 @@ public class API : Singleton<API>
 
     public string[] GetLocalToServerALLLineData(string fileName)
     {
-        var textString = ReadText(VCR_AVP.Instance.GetAndroidContextInternalFilesDir() + fileName).ToArray();
-        return textString;
+        return ReadText(VCR_AVP.Instance.GetAndroidContextInternalFilesDir() + fileName).ToArray();
     }
     private Dictionary<string, string> GetLocalToServerDictionaryData(string[] allLineData)
     {

@@ -41,8 +41,7 @@ public class AudioManager : Singleton<AudioManager>
     private int RemainingTime() {
         int totalDuration = (int)(mediaPlayer.Info.GetDurationMs() / 1000f);
         int playerDuration = (int)(mediaPlayer.Control.GetCurrentTimeMs() / 1000f);
-        int TT = totalDuration - playerDuration;
-        return TT;
+        return totalDuration - playerDuration;
     }
 
 }

@@ -155,16 +155,13 @@ public class VCR_AVP : MonoBehaviour
     public void SetToCamForward(Transform target, Vector3 posOffset)
     {
         Instance.GetCam();
-        Vector3 v3 = cam.forward * 5f + posOffset;
-        Quaternion v4 = (HVRLayoutCore.m_LeftCamObj) ? HVRLayoutCore.m_LeftCamObj.rotation : HVRLayoutCore.m_SingleCtrObj.rotation;
-        target.position = v3;
-        target.rotation = v4;
+        target.position = cam.forward * 5f + posOffset;
+        target.rotation = HVRLayoutCore.m_LeftCamObj ? HVRLayoutCore.m_LeftCamObj.rotation : HVRLayoutCore.m_SingleCtrObj.rotation;
     }
 
     GameObject GetCamCenter()
     {
-        GameObject camcenter = GameObject.Find("Camera Center");
-        return camcenter;
+        return GameObject.Find("Camera Center");
     }
 
     void SetForCamChild(Transform t, Vector3 pos, Vector3 rot)
@@ -461,7 +458,7 @@ public class VCR_AVP : MonoBehaviour
         {
             screenProtetionConfig = null;
             screenProtetionConfig = JsonConvert.DeserializeObject<ScreenProtetionConfig>(text);
-            string videoID = (screenProtetionConfig.videoId).ToString();
+            string videoID = screenProtetionConfig.videoId;
 
             foreach (var info in API.allVideoData.data)
             {
@@ -806,8 +803,7 @@ public class VCR_AVP : MonoBehaviour
         {
             using (AndroidJavaObject jo = unity.GetStatic<AndroidJavaObject>("currentActivity"))
             {
-                var tempPutPath = new AndroidJavaObject[100];
-                tempPutPath = jo.Call<AndroidJavaObject[]>("getExternalFilesDirs", null);
+                var tempPutPath = jo.Call<AndroidJavaObject[]>("getExternalFilesDirs", null);
 
                 AndroidJavaObject outPutPathBuiltIn = null;
                 AndroidJavaObject outPutPathPhysicsSD = null;

@@ -80,7 +80,6 @@ public class TCPClientNetManager {
 	}
 	public void Brocast(int type,int command,object message,bool safe = true){
 		SocketModel msg = new SocketModel (type, command, message);
-		byte[] b = msg.encode ();
 		foreach(UserToken ut in NetWorkManager.Instance.tokenToId.Keys){
 			ut.write (msg);
 		}
