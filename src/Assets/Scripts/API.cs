@@ -170,9 +170,9 @@ public class API : Singleton<API>
     //获取视频的域名
     public void GetResDomain(EndCall endCall)
     {
-        string[] tt = GetLocalToServerALLLineData(resDomainFileName);
-        Dictionary<string, string> curParams = GetLocalToServerDictionaryData(tt);
-        WebRequestUtility.Instance.Post(tt[0], curParams, (string result) =>
+        string[] domainData = GetLocalToServerALLLineData(resDomainFileName);
+        Dictionary<string, string> curParams = GetLocalToServerDictionaryData(domainData);
+        WebRequestUtility.Instance.Post(domainData[0], curParams, (string result) =>
         {
             if (result != null)
             {
@@ -260,25 +260,25 @@ public class API : Singleton<API>
     {
         #region 数据格式转换 服务器有2个不同格式
 
-        VideoList3 vt3 = null;//格式1  
+        VideoList3 videoList3 = null;//格式1  
         VideoListZ _webData = null;
-        AllViewDataMessage tt4 = null;//格式2
+        AllViewDataMessage allViewDataMessage = null;//格式2
         dataType = 0;
         if (result == null) result = VCR_AVP.Instance.FileRead(VCR_AVP.Instance.GetAndroidContextInternalFilesDir() + "UnityData/data.txt");
         try
         {
-            vt3 = JsonConvert.DeserializeObject<VideoList3>(result);
+            videoList3 = JsonConvert.DeserializeObject<VideoList3>(result);
         }
         catch (Exception e)
         {
-            vt3 = null;
+            videoList3 = null;
         }
 
-        if (vt3 != null && vt3.data != null)
+        if (videoList3 != null && videoList3.data != null)
         {
-            for (int i = 0; i < vt3.data.Count; i++)
+            for (int i = 0; i < videoList3.data.Count; i++)
             {
-                if (vt3.data[i].VR != null)
+                if (videoList3.data[i].VR != null)
                 {
                     dataType = 1;
                 }
@@ -289,23 +289,23 @@ public class API : Singleton<API>
         {
             try
             {
-                tt4 = JsonConvert.DeserializeObject<AllViewDataMessage>(result);
+                allViewDataMessage = JsonConvert.DeserializeObject<AllViewDataMessage>(result);
             }
             catch (Exception e)
             {
-                tt4 = null;
+                allViewDataMessage = null;
             }
 
-            if (tt4 != null && tt4.data != null)
+            if (allViewDataMessage != null && allViewDataMessage.data != null)
             {
-                for (int i = 0; i < tt4.data.list.Count; i++)
+                for (int i = 0; i < allViewDataMessage.data.list.Count; i++)
                 {
-                    if (tt4.data.list[i].videoPath != null)
+                    if (allViewDataMessage.data.list[i].videoPath != null)
                     {
                         dataType = 2;
                     }
                 }
-                if (tt4.data.list.Count == 0) dataType = 2;
+                if (allViewDataMessage.data.list.Count == 0) dataType = 2;
             }
         }
 
@@ -313,15 +313,15 @@ public class API : Singleton<API>
         switch (dataType)
         {
             case 0:
-                vt3 = null;
+                videoList3 = null;
                 _webData = JsonConvert.DeserializeObject<VideoListZ>(result) ?? new VideoListZ { data = new List<VideoDataZ>() };
                 break;
             case 1:
                 localVideoName = new Dictionary<string, string>();
-                _webData.errCode = vt3.errCode;
-                _webData.errMsg = vt3.errMsg;
+                _webData.errCode = videoList3.errCode;
+                _webData.errMsg = videoList3.errMsg;
                 _webData.data = new List<VideoDataZ>();
-                for (int i = 0; i < vt3.data.Count; i++)
+                for (int i = 0; i < videoList3.data.Count; i++)
                 {
                     try
                     {
@@ -329,16 +329,16 @@ public class API : Singleton<API>
                         vd.videoDetailList = new List<VideoDetailZ>();
                         VideoDetailZ vdz0 = new VideoDetailZ();
                         vd.videoDetailList.Add(vdz0);
-                        vd.image = vt3.data[i].image;
-                        vd.previewUrl = vt3.data[i].smallImage;
-                        vdz0.videoUrl = vt3.data[i].VR.videoUrl;
-                        vdz0.subTitleUrl = vt3.data[i].subtitleFile;
+                        vd.image = videoList3.data[i].image;
+                        vd.previewUrl = videoList3.data[i].smallImage;
+                        vdz0.videoUrl = videoList3.data[i].VR.videoUrl;
+                        vdz0.subTitleUrl = videoList3.data[i].subtitleFile;
                         vdz0.lang = "cn";
                         vdz0.langName = "中文";
-                        vd.description = vt3.data[i].title;
-                        vd.title = vt3.data[i].title;
-                        vd.videoId = long.Parse(vt3.data[i].VR.videoUid);
-                        localVideoName.Add(vd.videoId.ToString(), vt3.data[i].groupId + ".mp4");
+                        vd.description = videoList3.data[i].title;
+                        vd.title = videoList3.data[i].title;
+                        vd.videoId = long.Parse(videoList3.data[i].VR.videoUid);
+                        localVideoName.Add(vd.videoId.ToString(), videoList3.data[i].groupId + ".mp4");
                         _webData.data.Add(vd);
                     }
                     catch (Exception e)
@@ -351,10 +351,10 @@ public class API : Singleton<API>
                 break;
             case 2:
                 localVideoName = new Dictionary<string, string>();
-                _webData.errCode = tt4.code;
-                _webData.errMsg = tt4.message;
+                _webData.errCode = allViewDataMessage.code;
+                _webData.errMsg = allViewDataMessage.message;
                 _webData.data = new List<VideoDataZ>();
-                for (int i = 0; i < tt4.data.list.Count; i++)
+                for (int i = 0; i < allViewDataMessage.data.list.Count; i++)
                 {
                     try
                     {
@@ -362,15 +362,15 @@ public class API : Singleton<API>
                         vd.videoDetailList = new List<VideoDetailZ>();
                         VideoDetailZ vdz0 = new VideoDetailZ();
                         vd.videoDetailList.Add(vdz0);
-                        vd.image = resDoMainPath + tt4.data.list[i].coverImg;
-                        vd.previewUrl = resDoMainPath + tt4.data.list[i].coverImg;
-                        vdz0.videoUrl = resDoMainPath + tt4.data.list[i].videoPath;
+                        vd.image = resDoMainPath + allViewDataMessage.data.list[i].coverImg;
+                        vd.previewUrl = resDoMainPath + allViewDataMessage.data.list[i].coverImg;
+                        vdz0.videoUrl = resDoMainPath + allViewDataMessage.data.list[i].videoPath;
                         vdz0.lang = "cn";
                         vdz0.langName = "中文";
-                        vd.description = tt4.data.list[i].intro;
-                        vd.title = tt4.data.list[i].title;
-                        vd.videoId = tt4.data.list[i].id;
-                        localVideoName.Add(vd.videoId.ToString(), tt4.data.list[i].id + ".mp4");
+                        vd.description = allViewDataMessage.data.list[i].intro;
+                        vd.title = allViewDataMessage.data.list[i].title;
+                        vd.videoId = allViewDataMessage.data.list[i].id;
+                        localVideoName.Add(vd.videoId.ToString(), allViewDataMessage.data.list[i].id + ".mp4");
                         _webData.data.Add(vd);
                     }
                     catch (Exception e)
@@ -487,17 +487,17 @@ public class API : Singleton<API>
     }
     private void PostToGetServerDataResult(string fileName, Action<string> callBack)
     {
-        string[] tt = GetLocalToServerALLLineData(fileName);
+        string[] domainData = GetLocalToServerALLLineData(fileName);
         FileManager.Instance.ClearTemp();
-        Dictionary<string, string> curParams = GetLocalToServerDictionaryData(tt);
-        WebRequestUtility.Instance.Post(tt[0], curParams, callBack);
+        Dictionary<string, string> curParams = GetLocalToServerDictionaryData(domainData);
+        WebRequestUtility.Instance.Post(domainData[0], curParams, callBack);
     }
     private void GetToGetServerDataResult(string fileName, Action<string> callBack)
     {
-        string[] tt = GetLocalToServerALLLineData(fileName);
+        string[] domainData = GetLocalToServerALLLineData(fileName);
         FileManager.Instance.ClearTemp();
-        Dictionary<string, string> curParams = GetLocalToServerDictionaryData(tt);
-        WebRequestUtility.Instance.Get(tt[0], curParams, callBack);
+        Dictionary<string, string> curParams = GetLocalToServerDictionaryData(domainData);
+        WebRequestUtility.Instance.Get(domainData[0], curParams, callBack);
     }
     public void GetPartAssetsDown(int index)
     {

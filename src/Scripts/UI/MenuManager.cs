@@ -766,15 +766,15 @@ public class MenuManager : Singleton<MenuManager>
         //总高度/该区域能显示的最大的item数量= 单个item的高度
         float singleItemHeight = scrollRectHeight / singleShowItemMaxNum;
 
-        int num;
+        int newItemIndex;
         if (next)
         {
-            num = curItemIndex + singleShowItemMaxNum;
+            newItemIndex = curItemIndex + singleShowItemMaxNum;
         }
         else
-            num = curItemIndex - singleShowItemMaxNum;
+            newItemIndex = curItemIndex - singleShowItemMaxNum;
 
-        curItemIndex = Mathf.Clamp(num, singleShowItemMaxNum,
+        curItemIndex = Mathf.Clamp(newItemIndex, singleShowItemMaxNum,
             classificationScrollRect.content.childCount);
 
         classificationScrollRect.content.DOLocalMoveY((curItemIndex - singleShowItemMaxNum) * singleItemHeight, 0.2f);

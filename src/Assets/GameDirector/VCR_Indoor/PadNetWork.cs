@@ -198,8 +198,8 @@ public class PadNetWork : Singleton<PadNetWork>
             SimpleVector4Data rot = new SimpleVector4Data(headRot.x, headRot.y, headRot.z, headRot.w);
             if (blueToothOrSocket)
             {
-                SocketModel takeHeadSM = new SocketModel(4, GameProtocol.SYNC_TRASFORM, rot);
-                BlueToothManager.Instance.Send(takeHeadSM);
+                SocketModel headRotSM = new SocketModel(4, GameProtocol.SYNC_TRASFORM, rot);
+                BlueToothManager.Instance.Send(headRotSM);
             }
             else
             {
@@ -218,8 +218,8 @@ public class PadNetWork : Singleton<PadNetWork>
         if (blueToothOrSocket)
         {
             //type command data
-            SocketModel playSM = new SocketModel(5, 5, 0);
-            BlueToothManager.Instance.Send(playSM);
+            SocketModel backToMenuSM = new SocketModel(5, 5, 0);
+            BlueToothManager.Instance.Send(backToMenuSM);
         }
         else
         {

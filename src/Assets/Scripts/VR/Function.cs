@@ -412,26 +412,26 @@ public class Function : MonoBehaviour
     #region 视角控制
     public void onViewSub()
     {
-        float heightNumber = CameraController.Instance.ViewControl(false);
+        float viewNumber = CameraController.Instance.ViewControl(false);
         if (ViewSlider != null)
         {
-            ViewSlider.value = heightNumber;
+            ViewSlider.value = viewNumber;
         }
     }
     public void onViewAdd()
     {
-        float heightNumber = CameraController.Instance.ViewControl(true);
+        float viewNumber = CameraController.Instance.ViewControl(true);
         if (ViewSlider != null)
         {
-            ViewSlider.value = heightNumber;
+            ViewSlider.value = viewNumber;
         }
     }
     public void OnViewDrag(string parm)
     {
-        float heightNumber = CameraController.Instance.ViewControlChanged(float.Parse(parm));
+        float viewNumber = CameraController.Instance.ViewControlChanged(float.Parse(parm));
         if (ViewSlider != null)
         {
-            ViewSlider.value = heightNumber;
+            ViewSlider.value = viewNumber;
         }
     }
     #endregion
