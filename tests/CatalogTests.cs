@@ -9,7 +9,7 @@ using static PlayerScene;
 public class CatalogTests
 {
     [Fact]
-    public void J1_start_loads_the_catalog_into_the_menu()
+    public void Start_loads_the_catalog_into_the_menu()
     {
         using var scene = new PlayerScene(options: o => o.res = ServerUrl("page").Replace("127.0.0.1", "localhost") + "res/");
         Directory.CreateDirectory(Path.Combine(scene.Data, "Temp"));
@@ -52,7 +52,7 @@ public class CatalogTests
     }
 
     [Fact]
-    public void J1_an_empty_list_falls_back_to_the_cached_list_and_keeps_its_files()
+    public void An_empty_list_falls_back_to_the_cached_list_and_keeps_its_files()
     {
         using var scene = new PlayerScene(pageParameter: "2");
         Cache101(scene);
@@ -62,7 +62,7 @@ public class CatalogTests
     }
 
     [Fact]
-    public void J1_without_the_server_the_cached_list_loads_and_with_no_cache_the_menu_empties()
+    public void Without_the_server_the_cached_list_loads_and_with_no_cache_the_menu_empties()
     {
         using var scene = new PlayerScene().Loaded();
         Cache101(scene);
@@ -77,7 +77,7 @@ public class CatalogTests
     }
 
     [Fact]
-    public void J1_a_list_answer_with_an_error_code_shows_the_tip()
+    public void A_list_answer_with_an_error_code_shows_the_tip()
     {
         using var scene = new PlayerScene(pageParameter: "abc");
         Assert.True(Until(() => UIManager.Instance.Canvas.GetComponentInChildren<TipPanel>() != null));

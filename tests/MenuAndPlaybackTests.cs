@@ -40,7 +40,7 @@ public class MenuAndPlaybackTests
     }
 
     [Fact]
-    public void J2_page_buttons_move_the_menu_a_page_and_fetch_its_covers()
+    public void Page_buttons_move_the_menu_a_page_and_fetch_its_covers()
     {
         using var scene = new PlayerScene().Loaded();
         string Cover(int id) => Path.Combine(scene.Data, "UnityData", "c" + id + ".png");
@@ -66,7 +66,7 @@ public class MenuAndPlaybackTests
     }
 
     [Fact]
-    public void J3_type_toggles_and_class_buttons_reload_the_list()
+    public void Type_toggles_and_class_buttons_reload_the_list()
     {
         using var scene = new PlayerScene().Loaded();
         var menu = MenuManager.Instance;
@@ -98,7 +98,7 @@ public class MenuAndPlaybackTests
     }
 
     [Fact]
-    public void J4_a_video_item_plays_its_local_file_with_the_detail_subtitles()
+    public void A_video_item_plays_its_local_file_with_the_detail_subtitles()
     {
         using var scene = new PlayerScene().Loaded();
         File.Copy(Res("v8.mp4"), Path.Combine(scene.Data, "101.mp4"));
@@ -114,7 +114,7 @@ public class MenuAndPlaybackTests
     }
 
     [Fact]
-    public void J5_cached_subtitle_lines_show_from_their_start_to_their_end()
+    public void Cached_subtitle_lines_show_from_their_start_to_their_end()
     {
         using var scene = new PlayerScene().Loaded();
         // cached lines that differ from the server's file
@@ -137,7 +137,7 @@ public class MenuAndPlaybackTests
     }
 
     [Fact]
-    public void J6_a_finished_video_plays_the_next_and_the_last_the_first()
+    public void A_finished_video_plays_the_next_and_the_last_the_first()
     {
         using var scene = new PlayerScene().Loaded();
         Do("click " + M + "NextPage");
@@ -152,7 +152,7 @@ public class MenuAndPlaybackTests
     }
 
     [Fact]
-    public void J7_the_panel_opens_on_key_A_and_controls_playback()
+    public void The_panel_opens_on_key_A_and_controls_playback()
     {
         using var scene = new PlayerScene().Loaded();
         Do("key A");
@@ -201,7 +201,7 @@ public class MenuAndPlaybackTests
     }
 
     [Fact]
-    public void J7_the_skyworth_app_button_and_escape_toggle_the_panel()
+    public void The_skyworth_app_button_and_escape_toggle_the_panel()
     {
         using var scene = new PlayerScene(options: o => o.skyworth = true).Loaded();
         Play(0);
@@ -211,7 +211,7 @@ public class MenuAndPlaybackTests
     }
 
     [Fact]
-    public void J8_the_panel_menu_previews_three_videos_around_the_current_one()
+    public void The_panel_menu_previews_three_videos_around_the_current_one()
     {
         using var scene = new PlayerScene().Loaded();
         Play(5);
@@ -241,7 +241,7 @@ public class MenuAndPlaybackTests
     }
 
     [Fact]
-    public void J9_the_detail_button_shows_the_video_details()
+    public void The_detail_button_shows_the_video_details()
     {
         using var scene = new PlayerScene("z").Loaded();
         Play(0);
@@ -256,7 +256,7 @@ public class MenuAndPlaybackTests
     }
 
     [Fact]
-    public void J10_a_language_toggle_switches_the_video_and_subtitles()
+    public void A_language_toggle_switches_the_video_and_subtitles()
     {
         using var scene = new PlayerScene("z").Loaded();
         Play(1);
@@ -281,7 +281,7 @@ public class MenuAndPlaybackTests
     }
 
     [Fact]
-    public void J11_view_adjust_settings_height_view_and_long_press()
+    public void View_adjust_settings_height_view_and_long_press()
     {
         using var scene = new PlayerScene(options: o => o.skyworth = true).Loaded();
         Play(0);
@@ -331,7 +331,7 @@ public class MenuAndPlaybackTests
     }
 
     [Fact]
-    public void J12_a_stall_shows_the_loading_tip_and_clears_subtitles()
+    public void A_stall_shows_the_loading_tip_and_clears_subtitles()
     {
         using var scene = new PlayerScene().Loaded();
         Play(0);
@@ -351,7 +351,7 @@ public class MenuAndPlaybackTests
     }
 
     [Fact]
-    public void J13_InitApp_continues_the_video_the_Android_screen_left()
+    public void InitApp_continues_the_video_the_Android_screen_left()
     {
         using var scene = new PlayerScene("z").Loaded();
         Do("send VCR_AVP InitApp true");

@@ -41,7 +41,7 @@ public class NetworkTests
     static MenuManager Menu => MenuManager.Instance;
 
     [Fact]
-    public void J14_a_pad_over_tcp_gets_an_id_drives_the_player_and_hears_the_headset()
+    public void A_pad_over_tcp_gets_an_id_drives_the_player_and_hears_the_headset()
     {
         using var scene = new PlayerScene();
         scene.Loaded();
@@ -119,7 +119,7 @@ public class NetworkTests
     }
 
     [Fact]
-    public void J15_a_pad_over_bluetooth_shows_its_state_drives_the_player_and_hears_the_headset()
+    public void A_pad_over_bluetooth_shows_its_state_drives_the_player_and_hears_the_headset()
     {
         var pad = PadLink.ListenBluetooth(BluetoothPort);
         try
@@ -162,7 +162,7 @@ public class NetworkTests
     }
 
     [Fact]
-    public void J16_the_client_connects_retrying_and_records_the_players_the_server_relays()
+    public void The_client_connects_retrying_and_records_the_players_the_server_relays()
     {
         using var scene = new PlayerScene(options: o => { o.client = true; o.server = "127.0.0.1"; });
         Run(3);
@@ -186,7 +186,7 @@ public class NetworkTests
     }
 
     [Fact]
-    public void J17_the_group_id_goes_out_every_two_seconds_until_the_players_are_all_in()
+    public void The_group_id_goes_out_every_two_seconds_until_the_players_are_all_in()
     {
         using var udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 10101));
         using var scene = new PlayerScene();
@@ -214,7 +214,7 @@ public class NetworkTests
     }
 
     [Fact]
-    public void J18_networked_objects_sync_change_state_and_die_on_the_server_and_apply_data_on_a_client()
+    public void Networked_objects_sync_change_state_and_die_on_the_server_and_apply_data_on_a_client()
     {
         using (var scene = new PlayerScene())
         {

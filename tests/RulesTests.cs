@@ -24,7 +24,7 @@ public class RulesTests
     }
 
     [Fact]
-    public void J19_audio_clip_and_separate_track_mute_the_video_and_follow_its_time()
+    public void Audio_clip_and_separate_track_mute_the_video_and_follow_its_time()
     {
         using var scene = new PlayerScene().Loaded();
         Item(2).button.onClick.Invoke();
@@ -59,7 +59,7 @@ public class RulesTests
     }
 
     [Fact]
-    public void J20_self_move_turn_scale_follow_and_became_invisible_over_frames()
+    public void Self_move_turn_scale_follow_and_became_invisible_over_frames()
     {
         using var objects = new Objects();
         Host.Frame();
@@ -92,7 +92,7 @@ public class RulesTests
     }
 
     [Fact]
-    public void J20_status_text_progress_tip_and_preview_hover_follow_the_player()
+    public void Status_text_progress_tip_and_preview_hover_follow_the_player()
     {
         using var scene = new PlayerScene().Loaded();
         Item(2).button.onClick.Invoke();
@@ -123,7 +123,7 @@ public class RulesTests
     }
 
     [Fact]
-    public void J20_android_finish_calls_and_files_folders()
+    public void Android_finish_calls_and_files_folders()
     {
         using var objects = new Objects();
         var data = Path.Combine(Path.GetTempPath(), "vr-test-" + Guid.NewGuid().ToString("N"));
@@ -147,7 +147,7 @@ public class RulesTests
     }
 
     [Fact]
-    public void J20_binary_insert_sort_sorts_in_place()
+    public void Binary_insert_sort_sorts_in_place()
     {
         var numbers = new[] { 5, 3, 9, 3, -1, 0, 9, 7 };
         Assert.Same(numbers, SortTool.binaryInsertSort(numbers));
@@ -156,7 +156,7 @@ public class RulesTests
     }
 
     [Fact]
-    public void J20_request_api_gets_with_parameters_and_headers_and_flags_http_errors()
+    public void Request_api_gets_with_parameters_and_headers_and_flags_http_errors()
     {
         using var objects = new Objects();
         string url = ServerUrl("page") + "store-api/sys/classify/video";
@@ -181,7 +181,7 @@ public class RulesTests
     }
 
     [Fact]
-    public void J21_controller_ignores_input_behind_the_membership_gate()
+    public void Controller_ignores_input_behind_the_membership_gate()
     {
         using var scene = new PlayerScene().Loaded();
         Item(2).button.onClick.Invoke();
@@ -203,7 +203,7 @@ public class RulesTests
     }
 
     [Fact]
-    public void J1_all_assets_download_and_stop_all_downloads()
+    public void All_assets_download_and_stop_all_downloads()
     {
         using var scene = new PlayerScene("z");
         VCR_AVP.Instance.screenProtetionConfig = new ScreenProtetionConfig { videoId = "111" };
@@ -224,7 +224,7 @@ public class RulesTests
     }
 
     [Fact]
-    public void J1_server_video_data_loads_the_post_answer()
+    public void Server_video_data_loads_the_post_answer()
     {
         using var scene = new PlayerScene().Loaded();
         Assert.True(Until(() => MenuManager.Instance.curVideoClassID == 1));
