@@ -94,7 +94,7 @@ public class BlueToothManager:Singleton<BlueToothManager> {
     //发送消息
     public void Send(byte[] data) {
         
-        if (s_Interface != null && curBlueToothState == 3) s_Interface.Call("sendMessage", data);
+        if (s_Interface != null && curBlueToothState == (int)BlueToothState.ConnectSuccess) s_Interface.Call("sendMessage", data);
 
     }
 
@@ -139,7 +139,7 @@ public class BlueToothManager:Singleton<BlueToothManager> {
 
         switch (curBlueToothState) {
 
-            case 1:
+            case (int)BlueToothState.Scanning:
                 
                 blueToothStateText.text = "扫描中...";
                 loadingImage.gameObject.SetActive(true);
@@ -148,7 +148,7 @@ public class BlueToothManager:Singleton<BlueToothManager> {
                 retryButton.gameObject.SetActive(false);
                 reSetButton.gameObject.SetActive(false);
                 break;
-            case 2:
+            case (int)BlueToothState.Connecting:
                 
                 blueToothStateText.text = "连接中...";
                 loadingImage.gameObject.SetActive(true);
@@ -158,7 +158,7 @@ public class BlueToothManager:Singleton<BlueToothManager> {
                 reSetButton.gameObject.SetActive(false);
                 
                 break;
-            case 3:
+            case (int)BlueToothState.ConnectSuccess:
                 
                 blueToothStateText.text = "连接成功";
                 loadingImage.gameObject.SetActive(false);
@@ -167,7 +167,7 @@ public class BlueToothManager:Singleton<BlueToothManager> {
                 retryButton.gameObject.SetActive(false);
                 reSetButton.gameObject.SetActive(false);
                 break;
-            case 4:
+            case (int)BlueToothState.NotPaired:
                 
                 blueToothStateText.text = "尚未配对";
                 blueToothDeviceText.text = "";
